@@ -1,0 +1,9 @@
+namespace LANTAVEX.Decoding
+{
+    /// <summary>
+    /// Has no members yet.
+    /// </summary>
+    public class LANTAVEXPacketDecoderV1
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using LANTAVEX.Serialization;
+
+namespace LANTAVEX.IO.Files.Proj.Markers {
+    /// <summary>
+    /// _emptyByte is still registered as a serialized field, although this marker's table columns
+    /// and values are empty.
+    /// </summary>
+    public class EmptyMarker : ITableMarker {
+        [SerializableField(0, 0, true)]
+        private byte _emptyByte;
+        
+        public IList<string> GetTableHeader() {
+            return new string[0];
+        }
+
+        public IList<object> GetTableValues() {
+            return new object[0];
+        }
+    }
+}

@@ -1,0 +1,56 @@
+namespace LANTAVEX.IO.Hierarchy.Entries {
+    public interface IFileEntry : IEntry {
+        long Size { get; }
+
+        /// <summary>
+        /// Returns the number of bytes actually read, which can be less than length near the end of
+        /// the file.
+        /// </summary>
+        int  Read(long position, byte[] buffer, int offset, int length);
+        void Write(long position, byte[] buffer, int offset, int length);
+        /// <summary>
+        /// Insert shifts the bytes at and after position forward by length instead of overwriting
+        /// them.
+        /// </summary>
+        void Insert(long position, byte[] buffer, int offset, int length);
+        void Append(byte[] buffer, int offset, int length);
+    }
+
+    public abstract class FileEntry : Entry, IFileEntry {
+        public abstract long Size { get; }
+
+        public abstract int  Read(long position, byte[] buffer, int offset, int length);
+        public abstract void Write(long position, byte[] buffer, int offset, int length);
+        public abstract void Insert(long position, byte[] buffer, int offset, int length);
+        public abstract void Append(byte[] buffer, int offset, int length);
+
+        public int Read(long position, byte[] buffer) {
+            return Read(position, buffer, 0, buffer.Length);
+        }
+
+        public void Write(long position, byte[] buffer) {
+            Write(position, buffer, 0, buffer.Length);
+        }
+
+        public void Insert(long position, byte[] buffer) {
+            Insert(position, buffer, 0, buffer.Length);
+        }
+
+        public void Append(byte[] buffer) {
+            Append(buffer, 0, buffer.Length);
+        }
+
+        /// <summary>
+        /// Reads from offset 0 for Size bytes. The count returned by Read is ignored, so a short
+        /// read leaves zeros at the tail of the array.
+        /// </summary>
+        public virtual byte[] ReadAll() {
+            byte[] buffer = new byte[Size];
+            Read(0, buffer, 0, buffer.Length);
+            return buffer;
+        }
+        
+        protected FileEntry()                                                          : base() { }
+        protected FileEntry(string name, IFolderEntry parent, IFileHierarchy hierarchy) : base(name, parent, hierarchy) { }
+    }
+}
