@@ -7,17 +7,19 @@ namespace LANTAVEX.CRC
     /// The other polynomials use a reflected (LSB-first) table built from the enum value, with
     /// initial value 0 and no final XOR.
     /// </summary>
-    public class CRC16
+    public partial class CRC16
     {
         private readonly UInt16[] _Table;
         private readonly Polynom _polynom;
 
-        public CRC16(Polynom polynom = Polynom.CCITT)
+        public CRC16(Polynom polynom = LANTAVEX.CRC.Polynom.CCITT)
         {
             _polynom = polynom;
+            Polynom = (ushort)polynom;
+            CalcCrcTable();
             // DNP has no polynomial in the enum value (it is 1), so its table is given as a
             // literal instead of being built.
-            if (_polynom == Polynom.DNP)
+            if (_polynom == LANTAVEX.CRC.Polynom.DNP)
                 _Table = new UInt16[]
                     {
                         0x0000, 0x3D65, 0x7ACA, 0x47AF, 0xF594, 0xC8F1, 0x8F5E, 0xB23B, 0xD64D, 0xEB28, 0xAC87, 0x91E2,
@@ -48,7 +50,7 @@ namespace LANTAVEX.CRC
 
         public UInt16 Calculate(byte[] buffer, int offset, int length)
         {
-            if (_polynom == Polynom.DNP)
+            if (_polynom == LANTAVEX.CRC.Polynom.DNP)
             {
                 UInt16 result = 0;
                 for (int i = offset; i < offset + length; i++)

@@ -5,7 +5,7 @@ namespace LANTAVEX.CRC
     /// <summary>
     /// Реализует 16-ти битный алгоритм вычисления контрольной суммы CRC.
     /// </summary>
-    public class CRC16
+    public partial class CRC16
     {
         #region Поля и Свойства
         /// <summary>
@@ -26,16 +26,6 @@ namespace LANTAVEX.CRC
         public CRC16()
             : this(Polynoms.Default)
         {
-        }
-        /// <summary>
-        /// Выполняет инициализацию нового экземпляра класса CrcCheckSum
-        /// с использованием указанного полинома.
-        /// </summary>
-        /// <param name="polynom">Полином, который необходимо использовать для расчета.</param>
-        public CRC16(Polynom polynom)
-        {
-            Polynom = (ushort)polynom;
-            CalcCrcTable();
         }
         #endregion
 
@@ -62,34 +52,6 @@ namespace LANTAVEX.CRC
                 }
                 CrcTable[t] = crc;
             }
-        }
-        /// <summary>
-        /// Поразрядно вычисляет контрольную сумму c использованием crc-карты.
-        /// </summary>
-        /// <param name="buffer">Буфер, из которого осуществляется чтение.</param>
-        /// <param name="offset">Смещение от начала буфера.</param>
-        /// <param name="count">Количество читаемых байтов. Если значение параметра равно -1,
-        /// чтение осуществляется со смещения до конца буфера.</param>
-        /// <returns>Вычисленная контрольная сумма.</returns>
-        public ushort Calculate(byte[] buffer, int offset, int count)
-        {
-            int bufLen = buffer.Length;
-            if (count == -1) count = bufLen - offset;
-
-            if (offset >= bufLen || offset < 0)
-                throw new ArgumentException("Аргумент не может быть отрицательным", "offset");
-            if (count < 0)
-                throw new ArgumentException("Аргумент не может быть отрицательным", "count");
-            if (count + offset > bufLen)
-                throw new InvalidOperationException("Запрошено больше байтов, чем есть в буффере");
-
-            ushort crc = 0;
-            while (count-- > 0)
-            {
-                byte bt = buffer[offset++];
-                crc = (ushort)((crc << 8) ^ CrcTable[(crc >> 8) ^ bt]);
-            }
-            return crc;
         }
         /// <summary>
         /// Вычисляет контрольную сумму с использованием crc-карты.

@@ -11,4 +11,15 @@ namespace LANTAVEX.CRC
         SCSI = 0xEDD1,
         DNP = 1
     }
+
+    /// <summary>
+    /// Полиномы, используемые по умолчанию.
+    /// </summary>
+    public static class Polynoms
+    {
+        /// <summary>
+        /// The polynomial that CRC16 takes when none is given.
+        /// </summary>
+        public const Polynom Default = Polynom.CCITT;
+    }
 }

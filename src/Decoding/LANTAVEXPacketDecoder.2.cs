@@ -7,7 +7,7 @@ namespace LANTAVEX.Decoding
     /// <summary>
     /// Base class for byte-at-a-time packet decoders; the direction is fixed at construction.
     /// </summary>
-    public abstract class LANTAVEXPacketDecoder<T, THelper>
+    public abstract partial class LANTAVEXPacketDecoder<T, THelper>
         where T : LANTAVEXPacket
         where THelper : LANTAVEXHelper
     {

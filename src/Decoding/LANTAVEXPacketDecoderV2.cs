@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using LANTAVEX.Packets;
-using LANTAVEX.Packets.Common;
 using LANTAVEX.Packets.Helper;
 
 

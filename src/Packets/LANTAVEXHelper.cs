@@ -2,7 +2,6 @@ using LANTAVEX.Packets.Attributes;
 using LANTAVEX.Packets.Helper;
 using LANTAVEX.Packets.Helper.Exceptions;
 using LANTAVEX.Serialization;
-using LANTAVEX.Serialization.Attributes;
 using LANTAVEX.Serialization.Exceptions;
 using System;
 using System.Collections;

@@ -151,6 +151,14 @@ namespace LANTAVEX.IO.Streams
     }
 
     /// <summary>
+    /// Typed stream with a constant step along X.
+    /// </summary>
+    /// <typeparam name="TY">Тип объекта, записанного в точках по оси Y</typeparam>
+    public interface IRegularPointStream<TY> : IRegularPointStream, IPointStream<TY>
+    {
+    }
+
+    /// <summary>
     /// Указывает, какой тип округления будет применен
     /// </summary>
     public enum Rounding

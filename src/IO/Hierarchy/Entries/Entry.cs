@@ -2,15 +2,8 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace LANTAVEX.IO.Hierarchy.Entries {
-    public interface IEntry : ISaveItem {
-        string Name { get; }
-        string Path { get; }
-
-        IFolderEntry    Parent    { get; }
+    public partial interface IEntry : ISaveItem {
         IFileHierarchy  Hierarchy { get; }
-        OpenMode        Mode      { get; }
-
-        void Delete();
     }
 
     [DataContract]

@@ -1,19 +1,5 @@
 namespace LANTAVEX.IO.Hierarchy.Entries {
-    public interface IFileEntry : IEntry {
-        long Size { get; }
-
-        /// <summary>
-        /// Returns the number of bytes actually read, which can be less than length near the end of
-        /// the file.
-        /// </summary>
-        int  Read(long position, byte[] buffer, int offset, int length);
-        void Write(long position, byte[] buffer, int offset, int length);
-        /// <summary>
-        /// Insert shifts the bytes at and after position forward by length instead of overwriting
-        /// them.
-        /// </summary>
-        void Insert(long position, byte[] buffer, int offset, int length);
-        void Append(byte[] buffer, int offset, int length);
+    public partial interface IFileEntry : IEntry {
     }
 
     public abstract class FileEntry : Entry, IFileEntry {

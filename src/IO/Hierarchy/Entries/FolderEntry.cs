@@ -4,14 +4,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 
 namespace LANTAVEX.IO.Hierarchy.Entries {
-    public interface IFolderEntry : IEntry {
-        List<IEntry> Entries { get; }
-
+    public partial interface IFolderEntry : IEntry {
         bool IsEmpty { get; }
-
-        IFileEntry   CreateFile(string   fileName);
-        IFolderEntry CreateFolder(string folderName);
-        IEntry       GetEntry(string     name);
     }
 
     [DataContract]

@@ -3,7 +3,7 @@ namespace LANTAVEX.IO.Hierarchy.Entries
     /// <summary>
     /// Common members of files and folders in a container hierarchy.
     /// </summary>
-    public interface IEntry
+    public partial interface IEntry
     {
         /// <summary>
         /// Имя данного элемента.

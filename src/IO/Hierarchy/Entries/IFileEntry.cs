@@ -4,7 +4,7 @@ namespace LANTAVEX.IO.Hierarchy.Entries
     /// Предоставляет различные методы для работы с файлом.
     /// </summary>
 
-    public interface IFileEntry : IEntry
+    public partial interface IFileEntry : IEntry
     {
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace LANTAVEX.IO.Hierarchy.Entries
     /// <summary>
     /// Предоставляет общие методы для контейнеров - папок.
     /// </summary>
-    public interface IFolderEntry : IEntry
+    public partial interface IFolderEntry : IEntry
     {
 
         /// <summary>

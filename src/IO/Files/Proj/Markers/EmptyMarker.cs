@@ -9,6 +9,19 @@ namespace LANTAVEX.IO.Files.Proj.Markers {
     public class EmptyMarker : ITableMarker {
         [SerializableField(0, 0, true)]
         private byte _emptyByte;
+
+        public bool IsCheck { get; set; }
+
+        /// <summary>
+        /// An empty marker has no title and no description.
+        /// </summary>
+        public bool IsTitleVisible => false;
+
+        public string Title => string.Empty;
+
+        public string GetMarkerDescription() {
+            return string.Empty;
+        }
         
         public IList<string> GetTableHeader() {
             return new string[0];
