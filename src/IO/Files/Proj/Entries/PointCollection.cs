@@ -98,8 +98,9 @@ namespace LANTAVEX.IO.Files.Proj.Entries
 
         protected virtual void SerializeSections()
         {
-            foreach (var section in Sections)
-                SectionsFile.Append(LANTAVEXHelper.ToByteArray(section.PointsCount));
+            // Written from the start, so the file holds each section once however often it is closed.
+            for (int i = 0; i < Sections.Count; i++)
+                SectionsFile.Write(i * sizeof(long), LANTAVEXHelper.ToByteArray(Sections[i].PointsCount));
         }
 
         protected virtual void DeserializeSections()
@@ -153,10 +154,8 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             else if (x <= _lastPointX)
                 throw new Exception("Запись в середину файла не разрешена.");
 
-            // New section index is stored points plus existing sections, which leaves one gap slot
-            // after each earlier section.
             if (_lastPointY == null)
-                Sections.Add(new PointCollectionSection(Sections.Sum(s => s.PointsCount) + Sections.Count, x));
+                AddSection(x);
             _lastPointX = x;
             _lastPointY = y;
 
@@ -169,6 +168,16 @@ namespace LANTAVEX.IO.Files.Proj.Entries
 
             bytes = LANTAVEXHelper.ToByteArray(y);
             BinFile.Append(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>
+        /// New section index is stored points plus existing sections, which leaves one gap slot
+        /// after each earlier section; its points follow the stored ones in the bin file.
+        /// </summary>
+        protected void AddSection(decimal xMin)
+        {
+            long storedPoints = Sections.Sum(s => s.PointsCount);
+            Sections.Add(new PointCollectionSection(storedPoints + Sections.Count, xMin, storedPoints));
         }
 
         #endregion
@@ -444,10 +453,8 @@ namespace LANTAVEX.IO.Files.Proj.Entries
 
         #region Constructors
 
-        public PointCollectionSection(long minIndex, decimal xMin)
+        public PointCollectionSection(long minIndex, decimal xMin, long fileMinIndex) : this(0, minIndex, fileMinIndex)
         {
-            MinIndex = minIndex;
-
             XMin = xMin;
             XMax = xMin;
         }

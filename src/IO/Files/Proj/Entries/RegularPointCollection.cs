@@ -37,10 +37,11 @@ namespace LANTAVEX.IO.Files.Proj.Entries
 
         protected override void SerializeSections()
         {
-            foreach (var section in Sections)
+            // Written from the start; the second long is the section's step count from XMin.
+            for (int i = 0; i < Sections.Count; i++)
             {
-                SectionsFile.Append(LANTAVEXHelper.ToByteArray(section.PointsCount));
-                SectionsFile.Append(LANTAVEXHelper.ToByteArray(section.MinIndex));
+                SectionsFile.Write(i * 2 * sizeof(long), LANTAVEXHelper.ToByteArray(Sections[i].PointsCount));
+                SectionsFile.Write((i * 2 + 1) * sizeof(long), LANTAVEXHelper.ToByteArray((long)Math.Round((Sections[i].XMin - XMin) / (decimal)XStep)));
             }
         }
 
@@ -135,10 +136,10 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             if (Sections.Count == 0)
             {
                 XMin = x;
-                Sections.Add(new PointCollectionSection(0, x));
+                AddSection(x);
             }
             else if (Sections.Last().XMax + (decimal)XStep < x)
-                Sections.Add(new PointCollectionSection((long)Math.Round((x - XMin) / (decimal)XStep), x));
+                AddSection(x);
 
             var bytes = LANTAVEXHelper.ToByteArray((T)y);
             BinFile.Append(bytes);
@@ -157,12 +158,12 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             if (Sections.Count == 0)
             {
                 XMin = x;
-                Sections.Add(new PointCollectionSection(0, x));
+                AddSection(x);
                 newSectionCreated = false;
             }
             else if (Sections.Last().XMax + (decimal)XStep < x)
             {
-                Sections.Add(new PointCollectionSection((long)Math.Round((x - XMin) / (decimal)XStep), x));
+                AddSection(x);
                 newSectionCreated = true;
             }
             else
