@@ -114,6 +114,8 @@ namespace LANTAVEX.Decoding
             else if (_headerDecoded && _length == _dataFieldSize + Helper.HeaderFieldSize)
             {
                 TryDecode();
+                // Whole or rejected, the window is done: decoding starts afresh on the bytes before it.
+                Reset();
             }
         }
 

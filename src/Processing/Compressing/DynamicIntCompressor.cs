@@ -155,7 +155,8 @@ namespace LANTAVEX.Processing.Compressing
 
         /// <summary>
         /// The values are deltas; a running sum restores absolute samples, so [5,1,-2] becomes
-        /// [5,6,4]. The sum goes through dynamic and can throw if it overflows the element type.
+        /// [5,6,4]. The sum goes through dynamic and is stored as the element type, which throws if
+        /// it overflows that type.
         /// </summary>
         public static Dictionary<int, Array> DecompressChannelsVector(byte[] buffer, ref int offset, Type elementType, 
                                                                       int channelStartIdx, int channelCount, int channelDataLength)
@@ -169,7 +170,7 @@ namespace LANTAVEX.Processing.Compressing
                     dynamic prev = array.GetValue(i - 1);
                     dynamic cur = array.GetValue(i);
 
-                    array.SetValue(prev + cur, i);
+                    array.SetValue(Convert.ChangeType(prev + cur, elementType), i);
                 }
             }
 
