@@ -243,7 +243,13 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             // A read that falls entirely inside one gap yields one empty point, or nothing if it
             // lies outside all sections.
             if (minSectionIdx == maxSectionIdx && isMinGap && isMaxGap)
-                return minSectionIdx < 0 || minSectionIdx >= Sections.Count ? new Point<decimal, T>[0] : new Point<decimal, T>[1];
+            {
+                if (minSectionIdx < 0 || minSectionIdx >= Sections.Count)
+                    return new Point<decimal, T>[0];
+                // The cursor moves past the gap slot it has read.
+                IndexPosition++;
+                return new Point<decimal, T>[1];
+            }
 
             // A start inside a gap begins reading at the next section; the gap slot stays a
             // default point in the result.
