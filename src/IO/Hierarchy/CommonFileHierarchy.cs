@@ -41,7 +41,21 @@ namespace LANTAVEX.IO.Hierarchy
 
         public override void Convert(IFileHierarchy destHierarchy)
         {
-            throw new NotImplementedException();
+            Copy(Root, destHierarchy.Root);
+        }
+
+        /// <summary>
+        /// Recreates each folder and file of source, with its name and bytes, in dest.
+        /// </summary>
+        private static void Copy(IFolderEntry source, IFolderEntry dest)
+        {
+            foreach (IEntry entry in source.Entries)
+            {
+                if (entry is IFolderEntry folder)
+                    Copy(folder, dest.CreateFolder(folder.Name));
+                else if (entry is IFileEntry file)
+                    dest.CreateFile(file.Name).Write(0, file.ReadAll());
+            }
         }
     }
 }

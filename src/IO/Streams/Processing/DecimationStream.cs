@@ -31,6 +31,11 @@ namespace LANTAVEX.IO.Streams.Processing
             return UnderlyingStreams[0].XToIndex(x, rounding);
         }
 
+        public override IPointStreamSection[] GetSections()
+        {
+            return UnderlyingStreams[0].GetSections();
+        }
+
         public override Point<decimal, T>[] ReadExact(Int32 length)
         {
             if (length < 0)

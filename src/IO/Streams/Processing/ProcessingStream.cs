@@ -93,9 +93,6 @@ namespace LANTAVEX.IO.Streams.Processing
         }
 
 
-        public IPointStreamSection[] GetSections()
-        {
-            throw new NotImplementedException();
-        }
+        public abstract IPointStreamSection[] GetSections();
     }
 }
