@@ -140,6 +140,9 @@ namespace LANTAVEX.Serialization
         {
             // The true flag allows a non-public parameterless constructor.
             object result = Activator.CreateInstance(destType, true);
+            // Types that deserialize themselves skip the attribute-driven layout, as in Serialize.
+            if (result is ISelfSerializable selfSerializable)
+                return selfSerializable.Deserialize(buffer, offset, length);
             SerializableObjectInfo info = GetInfo(destType);
             // The block must fit in the buffer and be at least MinByteLength. Fixed-length types
             // must match it exactly. For example, MinByteLength 14 accepts only 14 if the type is
