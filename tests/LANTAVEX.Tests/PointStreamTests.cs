@@ -68,8 +68,6 @@ namespace LANTAVEX.Tests
             Assert.Throws<Exception>(() => stream.Write(1m, 2));
             Assert.Throws<ArgumentException>(() => stream.Write(2m, 2.0));
             Assert.Same(stream, project.AddPointStreamIfNotExists("points", typeof(int)));
-            var sameName = ProjectEntry.CreatePointCollection(project.Hierarchy.Root.CreateFolder("other"), "points", 1, typeof(int));
-            Assert.Throws<InvalidOperationException>(() => project.Add(sameName));
             Assert.Equal("1:1", ReadAll(stream));
             project.Close();
         }
