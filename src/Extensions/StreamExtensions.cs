@@ -8,7 +8,7 @@ namespace LANTAVEX.Extensions
         public static byte[] ReadExact(this Stream stream, int count)
         {
             var bytes = new byte[count];
-            if (stream.Read(bytes, 0, bytes.Length) != bytes.Length)
+            if (stream.ReadAtLeast(bytes, bytes.Length, false) != bytes.Length)
                 throw new Exception("Невозможно прочитать нужное количество байт.");
 
             return bytes;
@@ -29,8 +29,8 @@ namespace LANTAVEX.Extensions
             if (stream.Position < count) count = (int)stream.Position;
 
             stream.Position -= count;
-            // The return value of Read is ignored; the moved count is returned.
-            stream.Read(buffer, offset, count);
+            // Reads until all count bytes are in; the moved count is returned.
+            stream.ReadExactly(buffer, offset, count);
             stream.Position -= count;
             return count;
         }

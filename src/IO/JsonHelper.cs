@@ -1,9 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
 using LANTAVEX.Serialization.Json;
 using LANTAVEX.IO.Hierarchy.Entries;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnitsNet.Serialization.JsonNet;
 
 namespace LANTAVEX.IO
@@ -24,7 +26,8 @@ namespace LANTAVEX.IO
             {
                 Formatting = Formatting.Indented,
                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                TypeNameHandling = TypeNameHandling.Objects
+                TypeNameHandling = TypeNameHandling.Objects,
+                SerializationBinder = new LibraryTypesBinder()
             };
 
             _jsonSerializerSettings.Converters.Add(new UnitsNetJsonConverter());
@@ -77,6 +80,21 @@ namespace LANTAVEX.IO
         {
             using (var ms = new MemoryStream(buffer, offset, length))
                 return Deserialize(ms);
+        }
+
+        /// <summary>
+        /// Lets "$type" name only this library's own types, so a file cannot choose which other
+        /// types get created.
+        /// </summary>
+        private class LibraryTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = base.BindToType(assemblyName, typeName);
+                if (type.Assembly != typeof(JsonHelper).Assembly)
+                    throw new JsonSerializationException($"Тип \"{typeName}\" не может быть прочитан из файла.");
+                return type;
+            }
         }
     }
 }

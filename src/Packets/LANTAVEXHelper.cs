@@ -62,12 +62,12 @@ namespace LANTAVEX.Packets
 
                         // If two types share a path, the type scanned last wins. A shorter path
                         // that ends where a longer one branches overwrites that branch with a
-                        // type.
+                        // type, and a longer path scanned later replaces that type with a branch.
                         if (i == qualifiersList.Count - 1)
                             currentDictionary[qualifier] = type;
                         else
                         {
-                            if (!currentDictionary.ContainsKey(qualifier)) currentDictionary[qualifier] = new Dictionary<object, object>(new EnumQualifierComparer());
+                            if (!(currentDictionary.TryGetValue(qualifier, out object node) && node is IDictionary<object, object>)) currentDictionary[qualifier] = new Dictionary<object, object>(new EnumQualifierComparer());
                             currentDictionary = (IDictionary<object, object>)currentDictionary[qualifier];
                         }
                     }

@@ -13,10 +13,10 @@ namespace LANTAVEX.Serialization
     public static class Serializer
     {
         /// <summary>
-        /// Keyed by FullName, so types with the same name from different assemblies share one
-        /// entry. Under a race, GetOrAdd may build an info more than once, but it keeps only one.
+        /// Keyed by the type itself, so types with the same name from different assemblies keep
+        /// their own entries. Under a race, GetOrAdd may build an info more than once, but it keeps only one.
         /// </summary>
-        private static readonly ConcurrentDictionary<string, SerializableObjectInfo> SerializableObjectInfos = new ConcurrentDictionary<string, SerializableObjectInfo>();
+        private static readonly ConcurrentDictionary<Type, SerializableObjectInfo> SerializableObjectInfos = new ConcurrentDictionary<Type, SerializableObjectInfo>();
 
         public static SerializableObjectInfo GetInfo<T>() where T : ISerializable
         {
@@ -34,7 +34,7 @@ namespace LANTAVEX.Serialization
             {
                 // Layout errors from the SerializableObjectInfo constructor are wrapped here, with
                 // the inner exception kept.
-                result = SerializableObjectInfos.GetOrAdd(t.FullName, s => new SerializableObjectInfo(t));
+                result = SerializableObjectInfos.GetOrAdd(t, s => new SerializableObjectInfo(t));
             }
             catch (Exception ex)
             {

@@ -52,6 +52,18 @@ namespace LANTAVEX.Tests
             Assert.Throws<Exception>(() => stream.ReadBackExact(1));
             stream.Position = 3;
             Assert.Throws<Exception>(() => stream.ReadExact(3));
+
+            var trickle = new OneByteStream(new byte[] { 1, 2, 3, 4 });
+            Assert.Equal(new byte[] { 1, 2, 3 }, trickle.ReadExact(3));
+            Assert.Equal(new byte[] { 2, 3 }, trickle.ReadBackExact(2));
+        }
+
+        // Hands out one byte per read, as a network stream may.
+        private class OneByteStream : MemoryStream
+        {
+            public OneByteStream(byte[] bytes) : base(bytes) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+            public override int Read(Span<byte> buffer) => base.Read(buffer.Slice(0, Math.Min(buffer.Length, 1)));
         }
     }
 }

@@ -29,12 +29,14 @@ namespace LANTAVEX.Tests
             Assert.Equal("0:0 2:20 gap 6:60", PointStreamTests.Text(decimation.Read(0m, Rounding.Ceiling, 7m, Rounding.Floor)));
             decimation.IndexPosition = 5;
             Assert.Equal(new[] { 50.0 }, decimation.ReadValues(1).Select(p => p.Y));
+            Assert.Equal(new[] { 60.0 }, decimation.ReadValues(1).Select(p => p.Y));
 
             // Bound takes twice as many points as Default for the same MaxPointsCount.
             decimation.Mode = DecimationModes.Bound;
             decimation.MaxPointsCount = 2;
             decimation.IndexPosition = 0;
             Assert.Equal(new[] { 0, 20, 0, 60 }, decimation.ReadExact(8).Select(p => p.Y));
+            Assert.Equal(8, decimation.IndexPosition);
             project.Close();
         }
     }

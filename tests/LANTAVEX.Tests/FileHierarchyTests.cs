@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using LANTAVEX.IO.Hierarchy;
 using LANTAVEX.IO.Hierarchy.Entries;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LANTAVEX.Tests
@@ -48,6 +49,12 @@ namespace LANTAVEX.Tests
             Assert.Equal("J__ello!", Text(hierarchy.GetEntry("data\\a.bin")));
             Assert.Equal("xyz", Text(hierarchy.Root.GetEntry("b.txt")));
             hierarchy.Close();
+
+            // A shorter descriptor leaves nothing of the longer one behind.
+            hierarchy = (CommonFileHierarchy)FileHierarchy.Open(MainPath, OpenMode.ReadWrite);
+            hierarchy.GetEntry("b.txt").Delete();
+            hierarchy.Close();
+            Assert.Single(JToken.Parse(File.ReadAllText(MainPath))["Root"]["Entries"]);
 
             FileHierarchy.Open(MainPath, OpenMode.ReadWrite).Delete();
             Assert.Empty(Directory.GetFileSystemEntries(Folder));

@@ -50,6 +50,7 @@ namespace LANTAVEX.Tests
                 var typed = (IPointStream<double>)stream;
                 typed.IndexPosition = 3;
                 Assert.Equal(50.0, typed.ReadExact(1).Single().Y);
+                Assert.Empty(typed.ReadExact(1));
                 typed.IndexPosition = 1;
                 Assert.Equal(new[] { 20.0, 0.0 }, typed.ReadValues(2).Select(p => p.Y));
 
@@ -107,6 +108,7 @@ namespace LANTAVEX.Tests
             regular.Write(5m, 2);
 
             points = Reopen(ref project, "points", OpenMode.ReadWrite);
+            Assert.Throws<Exception>(() => points.Write(2.5m, 25.0));
             points.Write(4m, 40.0);
             ((IPointStream)project.Entries["regular"]).Write(6m, 3);
             Assert.Equal("1:10 gap 3:30 gap 4:40", ReadAll(points));

@@ -35,10 +35,23 @@ namespace LANTAVEX.Tests
             Assert.Equal(new double[] { 2, 3, 4 }, collection.GetValues());
             Assert.Equal(40, collection.Duration);
 
+            // A trim that misses the first section drops it.
+            var trimmed = Sample();
+            trimmed.Trim(130, 160);
+            Assert.Equal(new double[] { 4, 5 }, trimmed.GetValues());
+
+            // A subcollection keeps the offset grid of its source.
+            var shifted = new ValueCollection(103, 143, 10, 3);
+            shifted.AddSection(new ValueSection(new double[] { 1, 2, 3, 4, 5 }, 103, 10));
+            Assert.Equal(123, shifted.GetSubcollection(113m, 143m).GetSubcollection(123m, 133m).BeginTimeStamp);
+
             var subcollection = new ValueSubcollection(1000, 100, 50);
             subcollection.Values.AddRange(new double[] { 1, 2, 3 });
             Assert.Equal(10, subcollection.DecimationLevel);
             Assert.Equal(50 + 2 * 100000, subcollection.EndTimeStamp);
+            var slow = new ValueSubcollection(1, 1, 0);
+            slow.Values.AddRange(new double[216]);
+            Assert.Equal(2150000000L, slow.Duration);
         }
 
         [Fact]

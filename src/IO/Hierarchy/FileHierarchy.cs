@@ -86,6 +86,7 @@ namespace LANTAVEX.IO.Hierarchy {
                 case OpenMode.ReadWrite:
                     byte[] bytes = JsonHelper.Serialize(this);
                     MainStream.Write(bytes, 0, bytes.Length);
+                    MainStream.SetLength(bytes.Length);
                     break;
             }
             

@@ -50,7 +50,7 @@ namespace LANTAVEX.Streams.ValueStreams
         /// <summary>
         /// Both bounds are snapped to the step grid before trimming. Only the first and last
         /// sections are cut, so the inner sections must already lie inside the range. If a Trim
-        /// returns null because a section falls outside the range, a null is stored in Sections.
+        /// returns null because a section falls outside the range, that section is dropped.
         /// </summary>
         public void Trim(decimal beginTimeStamp, decimal endTimeStamp)
         {
@@ -59,7 +59,8 @@ namespace LANTAVEX.Streams.ValueStreams
             if(this.Sections.Count > 0)
             {
                 this.Sections[0] = this.Sections[0].Trim(beginTimeStamp, endTimeStamp);
-                this.Sections[this.Sections.Count-1] = this.Sections[this.Sections.Count - 1].Trim(beginTimeStamp, endTimeStamp);
+                this.Sections[this.Sections.Count-1] = this.Sections[this.Sections.Count - 1]?.Trim(beginTimeStamp, endTimeStamp);
+                this.Sections.RemoveAll(s => s == null);
             }
 
             // Begin and End take the rounded range even when no section reaches that far, so
@@ -104,9 +105,7 @@ namespace LANTAVEX.Streams.ValueStreams
             if (!(beginTimeStamp <= endTimeStamp && beginTimeStamp >= BeginTimeStamp && endTimeStamp <= EndTimeStamp))
                 throw new ArgumentException();
 
-            // The result is built without passing on TimeStampOffset, so later rounding on the
-            // result uses a zero offset.
-            ValueCollection result = new ValueCollection(beginTimeStamp, endTimeStamp, ValueStep);
+            ValueCollection result = new ValueCollection(beginTimeStamp, endTimeStamp, ValueStep, TimeStampOffset);
             int i = 0;
             // Skips the sections that end before the range begins.
             while(i < Sections.Count && Sections[i].EndTimeStamp < beginTimeStamp)

@@ -34,7 +34,7 @@ namespace LANTAVEX.Streams.ValueStreams
         /// <summary>
         /// With no values the collection has zero length, and End equals Begin.
         /// </summary>
-        public long EndTimeStamp => Values.Count > 0 ? (BeginTimeStamp + (Values.Count - 1) * ValueStep) : BeginTimeStamp;
+        public long EndTimeStamp => Values.Count > 0 ? (BeginTimeStamp + (long)(Values.Count - 1) * ValueStep) : BeginTimeStamp;
 
         public long Duration => EndTimeStamp - BeginTimeStamp;
 

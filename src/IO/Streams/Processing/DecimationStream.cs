@@ -48,6 +48,7 @@ namespace LANTAVEX.IO.Streams.Processing
             {
                 int logicalStep = (Int32)Math.Ceiling((double)length / MaxPointsCount);
                 stream.IndexPosition = IndexPosition;
+                IndexPosition += length;
 
                 if (logicalStep == 1)
                     return stream.ReadExact(length);
@@ -64,6 +65,7 @@ namespace LANTAVEX.IO.Streams.Processing
             {
                 var logicalStep = (Int32)Math.Ceiling((double)length / MaxPointsCount / 2);
                 stream.IndexPosition = IndexPosition;
+                IndexPosition += length;
 
                 if (logicalStep == 1)
                     return stream.ReadExact(length);

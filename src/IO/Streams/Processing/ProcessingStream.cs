@@ -40,6 +40,7 @@ namespace LANTAVEX.IO.Streams.Processing
                     case TypeCode.UInt32:
                     case TypeCode.Int64:
                     case TypeCode.UInt64:
+                    case TypeCode.Single:
                     case TypeCode.Double:
                     case TypeCode.Decimal:
                         return true;

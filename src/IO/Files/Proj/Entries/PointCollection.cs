@@ -59,7 +59,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
         public decimal XMax => Sections.Any() ? Sections.Last().XMax : XMin;
         public double XRange => (double)(XMax - XMin);
 
-        public bool IsValueStream => new[] { TypeCode.SByte, TypeCode.Byte, TypeCode.Int16, TypeCode.UInt16, TypeCode.Int32, TypeCode.UInt32, TypeCode.Int64, TypeCode.UInt64, TypeCode.Double, TypeCode.Decimal }.Contains(Type.GetTypeCode(typeof(T)));
+        public bool IsValueStream => new[] { TypeCode.SByte, TypeCode.Byte, TypeCode.Int16, TypeCode.UInt16, TypeCode.Int32, TypeCode.UInt32, TypeCode.Int64, TypeCode.UInt64, TypeCode.Single, TypeCode.Double, TypeCode.Decimal }.Contains(Type.GetTypeCode(typeof(T)));
         public bool CanSeek { get; }
 
         #endregion
@@ -87,6 +87,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             SectionsFile = (IFileEntry)UnderlyingFile.Parent.GetEntry(SectionsFileName);
 
             DeserializeSections();
+            _lastPointX = XMax;
         }
 
         public override void Close()
@@ -244,7 +245,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             // lies outside all sections.
             if (minSectionIdx == maxSectionIdx && isMinGap && isMaxGap)
             {
-                if (minSectionIdx < 0 || minSectionIdx >= Sections.Count)
+                if (minSectionIdx < 0 || minSectionIdx >= Sections.Count - 1)
                     return new Point<decimal, T>[0];
                 // The cursor moves past the gap slot it has read.
                 IndexPosition++;
