@@ -42,11 +42,11 @@ namespace LANTAVEX.Serialization
         /// String fields are always of variable length and take up the rest of the buffer, so a
         /// field like this can only be the last one.
         /// </summary>
-        public SerializableFieldAttribute(int order, Encodings encodingWebName)
+        public SerializableFieldAttribute(int order, Encodings encodingName)
         {
             Order = order;
             IsFixedLength = false;
-            switch (encodingWebName)
+            switch (encodingName)
             {
                 case Encodings.UTF8:
                     StringEncoding = Encoding.UTF8;

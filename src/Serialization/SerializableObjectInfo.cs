@@ -22,11 +22,11 @@ namespace LANTAVEX.Serialization
             // DeclaredOnly makes each type in the base chain give only its own members, so
             // inherited members are not collected twice.
             BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            Type tt = t;
-            while (tt != null)
+            Type currentType = t;
+            while (currentType != null)
             {
-                MemberInfo[] memInfos = tt.GetFields(flags).Cast<MemberInfo>().Concat(tt.GetProperties(flags)).ToArray();
-                int inheritanceLevel = GetInheritanceLevel(tt);
+                MemberInfo[] memInfos = currentType.GetFields(flags).Cast<MemberInfo>().Concat(currentType.GetProperties(flags)).ToArray();
+                int inheritanceLevel = GetInheritanceLevel(currentType);
                 foreach (MemberInfo memInfo in memInfos)
                 {
                     // The attribute instances from reflection are changed by Initialize, so each
@@ -38,7 +38,7 @@ namespace LANTAVEX.Serialization
                         result.Add(attr);
                     }
                 }
-                tt = tt.BaseType;
+                currentType = currentType.BaseType;
             }
 
             // The layout order is base class first and then Order. Two fields with the same Order

@@ -150,8 +150,8 @@ namespace LANTAVEX.Serialization
             if (!(buffer.Length >= offset + length && length >= info.MinByteLength) ||
                  info.IsFixedLength && info.MinByteLength != length)
             {
-                string ws = info.IsFixedLength ? info.MinByteLength.ToString() : "∞";
-                throw new InvalidLengthException($"Фактическая длина ({length}) не попадает в интервал [{info.MinByteLength}; {ws}]");
+                string maxLength = info.IsFixedLength ? info.MinByteLength.ToString() : "∞";
+                throw new InvalidLengthException($"Фактическая длина ({length}) не попадает в интервал [{info.MinByteLength}; {maxLength}]");
             }
             foreach (var attr in info.Fields)
             {

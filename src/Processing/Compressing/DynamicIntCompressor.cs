@@ -189,14 +189,14 @@ namespace LANTAVEX.Processing.Compressing
             Type arrayType = elementType.MakeArrayType();
             int length = GetTotalLength(channelCount, channelDataLength);
 
-            int t = Serializer.GetTypeByteLength(arrayType, length);
+            int byteLength = Serializer.GetTypeByteLength(arrayType, length);
 
-            if (t < 0 || offset < 0 || t > buffer.Length - offset)
-                throw new InvalidLengthException($"Длина данных каналов ({t}) превышает размер буфера ({buffer.Length - offset})");
+            if (byteLength < 0 || offset < 0 || byteLength > buffer.Length - offset)
+                throw new InvalidLengthException($"Длина данных каналов ({byteLength}) превышает размер буфера ({buffer.Length - offset})");
 
-            Array array = (Array)LANTAVEXHelper.FromByteArray(buffer, offset, t, arrayType);
+            Array array = (Array)LANTAVEXHelper.FromByteArray(buffer, offset, byteLength, arrayType);
             // The caller's offset moves past the consumed bytes, as in the compressed variants.
-            offset += t;
+            offset += byteLength;
 
             for (int i = 0; i < channelCount; i++)
             {
