@@ -102,7 +102,7 @@ namespace LANTAVEX.Serialization
         /// <returns>Десериализованный объект.</returns>
         public static T Deserialize<T>(Stream inputStream, bool reverseDirection = false, int length = 0) where T : ISerializable
         {
-            return (T)(object) Deserialize(inputStream, typeof(T), reverseDirection, length);
+            return (T) Deserialize(inputStream, typeof(T), reverseDirection, length);
         }
 
         public static ISerializable Deserialize(Stream inputStream, Type destType, bool reverseDirection = false, int length = 0)
@@ -133,7 +133,7 @@ namespace LANTAVEX.Serialization
         /// <returns>Десериализованный объект.</returns>
         public static T Deserialize<T>(byte[] buffer, int offset, int length) where T : ISerializable
         {
-            return (T)(object) Deserialize(buffer, offset, length, typeof(T));
+            return (T) Deserialize(buffer, offset, length, typeof(T));
         }
         
         public static ISerializable Deserialize(byte[] buffer, int offset, int length, Type destType)

@@ -15,7 +15,7 @@ namespace LANTAVEX.Packets.Helper
         public readonly byte[] MarkerBytes = new byte[] { 0x78, 0x56, 0x34, 0x12 };
         public readonly CRC16 CRC;
 
-        public int HeaderFieldSize { get { return MarkerBytes.Length + 4; } }
+        public int HeaderFieldSize { get { return MarkerBytes.Length + LengthFieldSize + CRCFieldSize; } }
         public int LengthFieldSize { get { return 2; } }
         public int CRCFieldSize { get { return 2; } }
         public int LengthFieldOffset { get { return 0; } }
@@ -103,12 +103,12 @@ namespace LANTAVEX.Packets.Helper
             offset += payload.Length;
 
             // длина
-            Buffer.BlockCopy(BitConverter.GetBytes(packetLength), 0, buffer, offset, 2);
-            offset += 2;
+            Buffer.BlockCopy(BitConverter.GetBytes(packetLength), 0, buffer, offset, LengthFieldSize);
+            offset += LengthFieldSize;
 
             // crc
-            Buffer.BlockCopy(BitConverter.GetBytes(CRC.Calculate(buffer, 0, packetLength)), 0, buffer, offset, 2);
-            offset += 2;
+            Buffer.BlockCopy(BitConverter.GetBytes(CRC.Calculate(buffer, 0, packetLength)), 0, buffer, offset, CRCFieldSize);
+            offset += CRCFieldSize;
 
             // заголовок с маркером
             Buffer.BlockCopy(MarkerBytes, 0, buffer, offset, MarkerBytes.Length);

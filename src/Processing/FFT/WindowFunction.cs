@@ -110,7 +110,7 @@ namespace LANTAVEX.Processing.FFT
         /// </summary>
         public static double HammingWindow(int n, int frameSize)
         {
-            return 0.54 - 0.46 * Math.Cos(2 * Math.PI * n / (System.Convert.ToDouble(frameSize) - 1));
+            return 0.54 - 0.46 * Math.Cos(2 * Math.PI * n / (frameSize - 1));
         }
 
         /// <summary>

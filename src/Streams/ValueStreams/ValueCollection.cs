@@ -143,8 +143,7 @@ namespace LANTAVEX.Streams.ValueStreams
                 for(int j = 0; j < Sections[i].Values.Length; j++)
                 {
                     // The timestamp is truncated toward zero when cast to long.
-                    TimeStampPoint point = new TimeStampPoint((long) (Sections[i].BeginTimeStamp + (decimal) (ValueStep * j)), Sections[i].Values[j]);
-                    yield return point;
+                    yield return new TimeStampPoint((long) (Sections[i].BeginTimeStamp + (decimal) (ValueStep * j)), Sections[i].Values[j]);
                 }
             }
         }

@@ -20,8 +20,8 @@ namespace LANTAVEX.IO.Files.Proj.Entries
     {
         #region Static & Const
 
-        private string BinFileName => Name + ".bin";
-        private string SectionsFileName => Name + "_sections.bin";
+        private string BinFileName => Name + FileExtensions.Binary;
+        private string SectionsFileName => Name + "_sections" + FileExtensions.Binary;
         /// <summary>
         /// Each stored point is an X offset as double followed by the Y value.
         /// </summary>
@@ -431,8 +431,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             if (length != buffer.Length)
                 throw new Exception("Во время чтения возникла ошибка.");
 
-            var point = new Point<decimal, T>((decimal)(double)LANTAVEXHelper.FromByteArray(buffer, 0, XSize, typeof(double)) + XMin, (T)LANTAVEXHelper.FromByteArray(buffer, XSize, YSize, typeof(T)));
-            return point;
+            return new Point<decimal, T>((decimal)(double)LANTAVEXHelper.FromByteArray(buffer, 0, XSize, typeof(double)) + XMin, (T)LANTAVEXHelper.FromByteArray(buffer, XSize, YSize, typeof(T)));
         }
 
         #endregion

@@ -23,8 +23,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             var type = typeof(RegularPointCollection<>).MakeGenericType(yType);
             // Always creates the regular form; arguments must match its (folder, name, xStep)
             // constructor.
-            var collection = (ProjectEntry)Activator.CreateInstance(type, folder, name, xStep);
-            return collection;
+            return (ProjectEntry)Activator.CreateInstance(type, folder, name, xStep);
         }
 
         #endregion
@@ -40,7 +39,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
         /// <summary>
         /// The entry's metadata is a .json file with the given name; data files sit beside it.
         /// </summary>
-        protected ProjectEntry(IFolderEntry folder, string name) : this(folder.CreateFile(Path.ChangeExtension(name, ".json")))
+        protected ProjectEntry(IFolderEntry folder, string name) : this(folder.CreateFile(Path.ChangeExtension(name, FileExtensions.Json)))
         {
 
         }

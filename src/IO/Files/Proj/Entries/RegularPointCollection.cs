@@ -141,7 +141,7 @@ namespace LANTAVEX.IO.Files.Proj.Entries
             else if (Sections.Last().XMax + (decimal)XStep < x)
                 AddSection(x);
 
-            var bytes = LANTAVEXHelper.ToByteArray((T)y);
+            var bytes = LANTAVEXHelper.ToByteArray(y);
             BinFile.Append(bytes);
 
             Sections.Last().PointsCount++;
